@@ -166,6 +166,19 @@ namespace SFP_GUI
             dgv_MemoryContent.DataGridView.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(DataGridView_CellValueChanged);
 
             initialized = true;
+
+            // The monitor loop: one pass a turn until Window_Closing, held at WaitExecution while
+            // a pause is requested. The short sleep keeps a pass that returns at once (monitoring
+            // off, module absent) from spinning a core.
+            new Thread(() =>
+            {
+                while (softwareRunning)
+                {
+                    WaitExecution();
+                    Monitor();
+                    Thread.Sleep(100);
+                }
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>
@@ -813,7 +826,7 @@ namespace SFP_GUI
                     if (msaManager.GetDeviceCount() > 0)
                     {
                         msaManager.SetDeviceID(devId);
-                        fwinfo.FWDeviceID = devId;
+                        fwinfo.FWDeviceID = (byte)devId;
                     }
 
 

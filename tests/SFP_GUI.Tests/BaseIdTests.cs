@@ -1,0 +1,19 @@
+using SFP_GUI.app_code.MSA;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SFP_GUI.Tests
+{
+    public class BaseIdTests
+    {
+        [Fact]
+        public void DecodesListedCodesAndReadsUnlistedAsNull()
+        {
+            cls_ID id = new cls_ID();
+            Assert.Equal("LC", id._2_Connector[0x07]);
+            Assert.Equal("64B/66B", id._11_Encoding[0x06]);
+            Assert.Null(id._2_Connector[0x0E]);
+        }
+    }
+}
