@@ -69,8 +69,8 @@ namespace SFP_GUI
             enableMonitor = new bool[1];
 
             // The log is opened for shared read and write access so that it can be read while the
-            // tool runs. OpenOrCreate keeps the existing content and starts writing at offset 0.
-            fs = new FileStream("SFPLog.log", FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
+            // tool runs. Append keeps the existing content and adds each run after it.
+            fs = new FileStream("SFPLog.log", FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
             sw = new StreamWriter(fs, System.Text.Encoding.ASCII);
             sw.WriteLine(DateTime.Now);
             sw.WriteLine(Environment.WorkingSet);
@@ -499,14 +499,14 @@ namespace SFP_GUI
                 {
                     ChangeStatus(ref elps_Warning, 2);
                     ChangeStatus(ref elps_OK, 1);
+                    usbConTimesLost = 0;
                 }
                 else
                 {
 
                     // Allows three failed pings before giving up. On the fourth consecutive
                     // failure the counter exceeds 3, the monitor is disabled for this instance,
-                    // and the board is disconnected. The counter is reset only in
-                    // btn_Initialize_Click, not on a later successful ping.
+                    // and the board is disconnected. A good ping resets the counter.
                     if (usbConTimesLost > 3)
                     {
                         ChangeStatus(ref elps_Warning, 0);
@@ -578,7 +578,12 @@ namespace SFP_GUI
                 FlagAsserted(ref elps_txbiasHW, msaManager.IsBitSet(ReadBuff[4], BITS.BIT3));
                 FlagAsserted(ref elps_txbiasLW, msaManager.IsBitSet(ReadBuff[4], BITS.BIT2));
                 FlagAsserted(ref elps_txpwrHW, msaManager.IsBitSet(ReadBuff[4], BITS.BIT1));
-                FlagAsserted(ref elps_txpwrLW, msaManager.IsBitSet(ReadBuff[5], BITS.BIT3));
+                FlagAsserted(ref elps_txpwrLW, msaManager.IsBitSet(ReadBuff[4], BITS.BIT0));
+                FlagAsserted(ref elps_rxpwrHW, msaManager.IsBitSet(ReadBuff[5], BITS.BIT7));
+                FlagAsserted(ref elps_rxpwrLW, msaManager.IsBitSet(ReadBuff[5], BITS.BIT6));
+                FlagAsserted(ref elps_oltHW, msaManager.IsBitSet(ReadBuff[5], BITS.BIT5));
+                FlagAsserted(ref elps_oltLW, msaManager.IsBitSet(ReadBuff[5], BITS.BIT4));
+                FlagAsserted(ref elps_otcHW, msaManager.IsBitSet(ReadBuff[5], BITS.BIT3));
                 FlagAsserted(ref elps_otcLW, msaManager.IsBitSet(ReadBuff[5], BITS.BIT2));
 
 
@@ -2168,8 +2173,8 @@ namespace SFP_GUI
                     elps_93_7.Fill = Ellipse_Disabled;
 
                 txt_sffCompl.Text = address[94].ToString();
-                ResumeMonitor();
             }
+            ResumeMonitor();
         }
 
         private void tc_Monitor_Loaded(object sender, RoutedEventArgs e)

@@ -37,6 +37,11 @@ namespace SFP_GUI.Tests
             Assert.Equal(7, fwinfo.FWDeviceID);
             Assert.Equal(1, fwinfo.FWRev);
             Assert.Equal(18, fwinfo.DateAndTime.Length);
+
+            // The monitor pings the same FWInfo again: it keeps one date.
+            string date = fwinfo.DateAndTime;
+            Assert.True(msa.Ping(ref fwinfo));
+            Assert.Equal(date, fwinfo.DateAndTime);
         }
 
         [Fact]

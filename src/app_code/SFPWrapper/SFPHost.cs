@@ -188,8 +188,8 @@ namespace SFP_GUI.app_code.SFPWrapper
                     PingInfo.FWDeviceID = inBff[0];
                     PingInfo.FWRev = inBff[1];
                     // Bytes 2 through 19 are 18 characters, each byte mapped directly to a char.
-                    // They are appended to whatever DateAndTime already holds, so pinging twice
-                    // with the same FWInfo doubles the text.
+                    // They replace whatever DateAndTime held, so each ping leaves just its date.
+                    PingInfo.DateAndTime = "";
                     for (int i = 2; i <= 19; i++)
                     {
                         PingInfo.DateAndTime += ((char)inBff[i]).ToString();
