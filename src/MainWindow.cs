@@ -1820,9 +1820,8 @@ namespace SFP_GUI
                 txt_connector.Text = ID._2_Connector[address[2]];
 
                 #region Transceiver
-                // Each group text is built up from the set bits. The first assignment of a group
-                // resets str only when its bit is set; otherwise the text from the previous group
-                // is carried over.
+                // Each group text is built up from the set bits of that group alone: str starts
+                // empty for every group.
                 if (msaManager.IsBitSet(address[3], BITS.BIT4))
                     str = "10G Base-SR ; ";
                 if (msaManager.IsBitSet(address[3], BITS.BIT5))
@@ -1833,6 +1832,7 @@ namespace SFP_GUI
                     str += "10G Base-ER ; ";
 
                 txt_10GE.Text = str;
+                str = "";
                 ////--------------------
                 if (msaManager.IsBitSet(address[3], BITS.BIT0))
                     str = "1X Copper Passive ; ";
@@ -1844,6 +1844,7 @@ namespace SFP_GUI
                     str += "1X SX ; ";
 
                 txt_infiniband.Text = str;
+                str = "";
 
                 if (msaManager.IsBitSet(address[4], BITS.BIT6))
                     str = "ESCON SMF, 1310nm Laser ; ";
@@ -1851,6 +1852,7 @@ namespace SFP_GUI
                     str += "ESCON MMF, 1310nm LED ; ";
 
                 txt_ecson.Text = str;
+                str = "";
 
                 if (msaManager.IsBitSet(address[4], BITS.BIT0))
                     str = "OC-48, short reach*2 ; ";
@@ -1861,7 +1863,7 @@ namespace SFP_GUI
                 if (msaManager.IsBitSet(address[4], BITS.BIT3))
                     str += "SONET reach specifier bit 2 ; ";
                 if (msaManager.IsBitSet(address[4], BITS.BIT4))
-                    str = "SONET reach specifier bit 1 ; ";
+                    str += "SONET reach specifier bit 1 ; ";
                 if (msaManager.IsBitSet(address[4], BITS.BIT5))
                     str += "OC-192, short reach *2 ; ";
 
@@ -1872,7 +1874,7 @@ namespace SFP_GUI
                 if (msaManager.IsBitSet(address[5], BITS.BIT2))
                     str += "OC-3, single mode, long reach *2 ; ";
                 if (msaManager.IsBitSet(address[5], BITS.BIT4))
-                    str = "OC-12, short reach *2 ; ";
+                    str += "OC-12, short reach *2 ; ";
                 if (msaManager.IsBitSet(address[5], BITS.BIT5))
                     str += "OC-12, single mode, inter. reach *2 ; ";
                 if (msaManager.IsBitSet(address[5], BITS.BIT6))
@@ -1881,6 +1883,7 @@ namespace SFP_GUI
 
 
                 txt_sonet.Text = str;
+                str = "";
 
                 if (msaManager.IsBitSet(address[6], BITS.BIT0))
                     str = "1000BASE-SX ; ";
@@ -1900,6 +1903,7 @@ namespace SFP_GUI
                     str += "BASE-PX *3 ; ";
 
                 txt_ethernet.Text = str;
+                str = "";
 
 
                 if (msaManager.IsBitSet(address[7], BITS.BIT3))
@@ -1914,6 +1918,7 @@ namespace SFP_GUI
                     str += "very long distance (V) ; ";
 
                 txt_FClinklength.Text = str;
+                str = "";
 
                 if (msaManager.IsBitSet(address[8], BITS.BIT4))
                     str = "Longwave laser (LL) *5 ; ";
@@ -1931,6 +1936,7 @@ namespace SFP_GUI
                     str += "Shortwave laser, linear Rx (SA) *7 ; ";
 
                 txt_FCtech.Text = str;
+                str = "";
 
                 if (msaManager.IsBitSet(address[8], BITS.BIT2))
                     str = "Passive Cable *8 ; ";
@@ -1938,6 +1944,7 @@ namespace SFP_GUI
                     str += "Active Cable *8 ; ";
 
                 txt_sfpcable.Text = str;
+                str = "";
 
                 if (msaManager.IsBitSet(address[9], BITS.BIT0))
                     str = "Single Mode (SM) ; ";
@@ -1955,20 +1962,21 @@ namespace SFP_GUI
                     str += "Twin Axial Pair (TW) ; ";
 
                 txt_FCtransmission.Text = str;
+                str = "";
 
-                if (msaManager.IsBitSet(address[9], BITS.BIT0))
+                if (msaManager.IsBitSet(address[10], BITS.BIT0))
                     str = "100 MBytes/sec ; ";
-                if (msaManager.IsBitSet(address[9], BITS.BIT2))
+                if (msaManager.IsBitSet(address[10], BITS.BIT2))
                     str += "200 MBytes/sec ; ";
-                if (msaManager.IsBitSet(address[9], BITS.BIT3))
+                if (msaManager.IsBitSet(address[10], BITS.BIT3))
                     str += "3200 MBytes/sec ; ";
-                if (msaManager.IsBitSet(address[9], BITS.BIT4))
+                if (msaManager.IsBitSet(address[10], BITS.BIT4))
                     str += "400 MBytes/sec ; ";
-                if (msaManager.IsBitSet(address[9], BITS.BIT5))
+                if (msaManager.IsBitSet(address[10], BITS.BIT5))
                     str += "1600 MBytes/sec ; ";
-                if (msaManager.IsBitSet(address[9], BITS.BIT6))
+                if (msaManager.IsBitSet(address[10], BITS.BIT6))
                     str += "800 MBytes/sec ; ";
-                if (msaManager.IsBitSet(address[9], BITS.BIT7))
+                if (msaManager.IsBitSet(address[10], BITS.BIT7))
                     str += "1200 MBytes/sec ; ";
 
                 txt_FCspeed.Text = str;

@@ -254,9 +254,8 @@ namespace SFP_GUI.app_code.MSA
             }
             else
             {
-                // val / 0xFF is integer division, so every value from 1 to 254 yields "+/- 0 %"
-                // and only 255 yields 1.
-                return "+/- " + (val/ 0xFF).ToString() + " %";
+                // The byte is the margin in percent, so 5 gives "+/- 5 %".
+                return "+/- " + val.ToString() + " %";
             }
         }
         #endregion
