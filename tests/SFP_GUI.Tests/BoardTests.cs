@@ -12,12 +12,20 @@ namespace SFP_GUI.Tests
     public class BoardTests
     {
         /// <summary>
+        /// The manager as MainWindow makes it, with a log writer.
+        /// </summary>
+        private static MSAManager NewManager()
+        {
+            StreamWriter sw = StreamWriter.Null;
+            return new MSAManager(ref sw);
+        }
+
+        /// <summary>
         /// MainWindow's start: the boards are counted, then board 0 is opened as Connect opens it.
         /// </summary>
         private static MSAManager OpenBoard()
         {
-            StreamWriter sw = StreamWriter.Null;
-            MSAManager msa = new MSAManager(ref sw);
+            MSAManager msa = NewManager();
             msa.GetDeviceCount();
             Assert.Equal(MPResult.MPUSB_SUCCESS, msa.cn.wrapper.OpenUSBPort(0));
             return msa;
@@ -26,9 +34,8 @@ namespace SFP_GUI.Tests
         [Fact]
         public void InitializeCountsBoardsPushesIdAndPingsFirmwareInfo()
         {
-            StreamWriter sw = StreamWriter.Null;
             int boards = int.Parse(Environment.GetEnvironmentVariable("ML4024_HOST_BOARDS") ?? "1");
-            Assert.Equal(boards, new MSAManager(ref sw).GetDeviceCount());
+            Assert.Equal(boards, NewManager().GetDeviceCount());
 
             MSAManager msa = OpenBoard();
             FWInfo fwinfo = new FWInfo();
@@ -124,8 +131,7 @@ namespace SFP_GUI.Tests
         public void BoardNotOpenFailsAndReadsZerosAndBadAddressesAreRefused()
         {
             OpenBoard().I2CWrite_WithManySlaves(0xA0, 0, 0x03);
-            StreamWriter sw = StreamWriter.Null;
-            MSAManager closed = new MSAManager(ref sw);
+            MSAManager closed = NewManager();
             Assert.False(closed.I2CWrite_WithManySlaves(0xA0, 0, 0x05));
             Assert.Equal(new byte[32], closed.I2CRead_WithManySlaves(0xA0, 0));
 
