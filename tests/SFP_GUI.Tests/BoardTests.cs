@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using SFP_GUI.app_code.MSA;
 using SFP_GUI.app_code.SFPWrapper;
 using Xunit;
@@ -49,6 +50,30 @@ namespace SFP_GUI.Tests
             string date = fwinfo.DateAndTime;
             Assert.True(msa.Ping(ref fwinfo));
             Assert.Equal(date, fwinfo.DateAndTime);
+        }
+
+        /// <summary>
+        /// The board count as the stand-in reads it, from its own process environment.
+        /// </summary>
+        [DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
+
+        [Fact]
+        public void RecountAfterTheBoardCountChangesKeepsTheOpenBoardConnected()
+        {
+            string boards = Environment.GetEnvironmentVariable("ML4024_HOST_BOARDS") ?? "1";
+            MSAManager msa = OpenBoard();
+            setenv("ML4024_HOST_BOARDS", boards == "1" ? "2" : "1", 1);
+            try
+            {
+                msa.GetDeviceCount();
+                Assert.True(msa.IsConnected());
+                Assert.True(msa.I2CWrite_WithManySlaves(0xA0, 0, 0x03));
+            }
+            finally
+            {
+                setenv("ML4024_HOST_BOARDS", boards, 1);
+            }
         }
 
         [Fact]

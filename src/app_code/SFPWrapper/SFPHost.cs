@@ -102,7 +102,7 @@ namespace SFP_GUI.app_code.SFPWrapper
         /// </summary>
         public SFPWrapper()
         {
-            // Only instance 0 can be indexed until GetDeviceCount resizes this array. OpenUSBPort,
+            // Only instance 0 can be indexed until GetDeviceCount or OpenUSBPort grows this array.
             // I2C_write and I2C_Read throw IndexOutOfRangeException for any higher instance.
             isConnected = new bool[1];
         }
@@ -115,7 +115,12 @@ namespace SFP_GUI.app_code.SFPWrapper
         {
             MPResult ret = apiOpenUSBPort(ClassInstance);
             if (ret == MPResult.MPUSB_SUCCESS)
+            {
+                // An instance past the counted boards grows the array, so the open port is tracked.
+                if (ClassInstance >= isConnected.Length)
+                    Array.Resize(ref isConnected, ClassInstance + 1);
                 isConnected[ClassInstance] = true;
+            }
             return ret;
         }
         /// <summary>
@@ -152,10 +157,10 @@ namespace SFP_GUI.app_code.SFPWrapper
                 uint ret = apiGetDeviceCount();
                 if (ret != devicesChange)
                 {
-                    // When the device count changes, isConnected is replaced with a new all-false
-                    // array. Open ports are no longer recorded as connected, and an instance index
-                    // at or above the new count will throw.
-                    isConnected = new bool[ret];
+                    // When the device count grows, isConnected grows with it. Open ports stay
+                    // recorded as connected, and the array never shrinks, so an instance that was
+                    // open can still be checked and closed.
+                    Array.Resize(ref isConnected, (int)Math.Max(ret, (uint)isConnected.Length));
                     devicesChange = ret;
                 }
                 return ret;
@@ -180,8 +185,7 @@ namespace SFP_GUI.app_code.SFPWrapper
             try
             {
                 byte[] inBff = new byte[20];
-                // A null PingInfo throws here, the exception is swallowed and MPUSB_SUCCESS is
-                // still returned.
+                // A null PingInfo throws here, and the ping is then reported as failed.
                 res = apiPing(ClassInstance, inBff);
                 if (res == MPResult.MPUSB_SUCCESS)
                 {
@@ -197,7 +201,9 @@ namespace SFP_GUI.app_code.SFPWrapper
                 }
             }
             catch
-            {}
+            {
+                res = MPResult.MPUSB_FAIL;
+            }
             return res;
         }
         /// <summary>
@@ -287,9 +293,11 @@ namespace SFP_GUI.app_code.SFPWrapper
             byte[] buff = new byte[32];
             buff[0] = registerAddress;
             // A register read is a one-byte write of the register index with start set and stop
-            // cleared, so the following read continues the same I2C transaction. The write's
-            // result is ignored, so only the read's status reaches the caller.
-            apiI2C_Write(ClassInstance, SlaveAddress, buff, 1, (Byte)1, (byte)0);
+            // cleared, so the following read continues the same I2C transaction. A failed write
+            // is returned as it is, without the read.
+            MPResult written = apiI2C_Write(ClassInstance, SlaveAddress, buff, 1, (Byte)1, (byte)0);
+            if (written != MPResult.MPUSB_SUCCESS)
+                return written;
             // The read length comes from the caller's buffer, so a 32-byte ReadBuff yields 32
             // bytes. A buffer longer than 255 bytes would wrap in the byte cast.
             MPResult result = apiI2C_Read(ClassInstance, SlaveAddress, (byte)ReadBuff.Length, ReadBuff, (Byte)1, (Byte)1);
