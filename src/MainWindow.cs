@@ -1027,6 +1027,7 @@ namespace SFP_GUI
                 lb_DisplayStatus.Items.Add("Please Connect to the device");
             }
 
+            else
             {
 
                 byte add = 0;
@@ -1145,6 +1146,7 @@ namespace SFP_GUI
                 lb_DisplayStatus.Items.Add("Please Connect to the device");
             }
 
+            else
             {
 
                 PauseMonitor();
@@ -1229,6 +1231,7 @@ namespace SFP_GUI
                 lb_DisplayStatus.Items.Add("Please Connect to the device");
             }
 
+            else
             {
                 byte startingAdd;
                 byte[] val = new byte[32];
@@ -1400,11 +1403,13 @@ namespace SFP_GUI
                         }
                     }
 
-                    // With nothing selected, this returns before ResumeMonitor runs and before the
-                    // cursor is restored.
+                    // With nothing selected, the monitor resumes and the cursor is restored before
+                    // the return.
                     if (combo_pages.SelectedIndex == -1)
                     {
                         MessageBox.Show("Select a memory value from the drop down list.", "SFP", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                        ResumeMonitor();
+                        this.Cursor = Cursors.Arrow;
                         return;
                     }
 
@@ -1412,16 +1417,18 @@ namespace SFP_GUI
                     this.Cursor = Cursors.Arrow;
                 }
             }
-            catch (Exception)
+            catch (Exception ee)
             {
-
+                ResumeMonitor();
+                this.Cursor = Cursors.Arrow;
+                MessageBox.Show(ee.Message);
             }
         }
 
         /// <summary>
         /// Writes every grid row of the selected view to the module, one byte per transaction. The
         /// page is selected first for the A2h views. Grid cells must hold valid hexadecimal, or
-        /// byte.Parse throws.
+        /// byte.Parse throws and the error is shown.
         /// </summary>
         private void b_writeToHW_Click(object sender, RoutedEventArgs e)
         {
@@ -1484,14 +1491,15 @@ namespace SFP_GUI
                         case -1:
                             {
                                 MessageBox.Show("Select a memory value from the drop down list.", "SFP", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                                ResumeMonitor();
                                 return;
                             }
 
                     }
                 }
-                catch (Exception)
+                catch (Exception ee)
                 {
-                    throw;
+                    MessageBox.Show(ee.Message);
                 }
                 ResumeMonitor();
             }
@@ -1587,10 +1595,18 @@ namespace SFP_GUI
                 sr.ReadLine();
 
 
-                for (int i = 0; i < 256; i++)
+                try
                 {
-                    line = sr.ReadLine().Split(',');
-                    dgv_MemoryContent.DataGridView[1, i].Value = line[1].Remove(0, 2);
+                    for (int i = 0; i < 256; i++)
+                    {
+                        line = sr.ReadLine().Split(',');
+                        dgv_MemoryContent.DataGridView[1, i].Value = line[1].Remove(0, 2);
+                    }
+                }
+                catch (Exception)
+                {
+                    // A file cut short, or a row without its "0x" Hex column, ends the load here.
+                    MessageBox.Show("Error: The file does not hold 256 rows of memory content.");
                 }
 
                 sr.Close();
@@ -1611,6 +1627,7 @@ namespace SFP_GUI
                 lb_DisplayStatus.Items.Add("Please Connect to the device");
             }
 
+            else
             {
                 byte startingAdd;
                 int numOfReading, endAdd;
@@ -1686,6 +1703,7 @@ namespace SFP_GUI
         /// </summary>
         private void b_showPinsState_Click(object sender, RoutedEventArgs e)
         {
+            PauseMonitor();
             msaManager.ReadAddresses((byte)110, 0, ref ReadBuff);
             FlagAsserted(ref elps_txdisState, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT7)));
             FlagAsserted(ref elps_rs1State, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT5)));
@@ -1694,7 +1712,7 @@ namespace SFP_GUI
             FlagAsserted(ref elps_txfaultState, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT2)));
             FlagAsserted(ref elps_rxlosState, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT1)));
             FlagAsserted(ref elps_datareadybarState, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT0)));
-
+            ResumeMonitor();
 
 
         }
@@ -2023,12 +2041,8 @@ namespace SFP_GUI
                 }
                 txt_Vrev.Text = str;
 
-                str = "";
-                for (int i = 60; i < 62; i++)
-                {
-                    str += Convert.ToChar(address[i]).ToString();
-                }
-                txt_wavelength.Text = str;
+                // Bytes 60 and 61 are the laser wavelength in nm, high byte first.
+                txt_wavelength.Text = ((address[60] << 8) | address[61]).ToString() + " nm";
                 ///////////
 
                 if (msaManager.IsBitSet(address[64], BITS.BIT0))
