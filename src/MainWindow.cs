@@ -52,7 +52,7 @@ namespace SFP_GUI
         public List<bool> running = new List<bool>();
 
         private DataGridViewUserControl dgv_MemoryContent = new DataGridViewUserControl();
-        private System.Windows.Forms.DataGridView dgv_MuliByteContent = new System.Windows.Forms.DataGridView();
+        private System.Windows.Forms.DataGridView dgv_MultiByteContent = new System.Windows.Forms.DataGridView();
 
         private delegate void SetActionDelegate(object[] objects);
         private delegate void SetTextBoxDelegate(object[] objects);
@@ -91,14 +91,14 @@ namespace SFP_GUI
             Ellipse_Disabled = new RadialGradientBrush(Colors.Transparent, Colors.LightGray);
 
             fwinfo = new FWInfo();
-            UpdateTextBox = SetTextBoxt;
+            UpdateTextBox = SetTextBox;
 
             FlagParameters = new object[2];
             SetActionFlagAssertedLed = FlagAssertedLed;
 
             //----------------------------------------------------------------
             wfh_DataGridView.Child = dgv_MemoryContent;
-            wfh_DataGridViewMultiB.Child = dgv_MuliByteContent;
+            wfh_DataGridViewMultiB.Child = dgv_MultiByteContent;
 
 
 
@@ -107,15 +107,15 @@ namespace SFP_GUI
             // single-map views use only rows 0 to 255.
             dgv_MemoryContent.DataGridView.RowCount = 512;
             dgv_MemoryContent.DataGridView.ColumnCount = 5;
-            dgv_MuliByteContent.ColumnCount = 2;
-            dgv_MuliByteContent.RowHeadersVisible = false;
-            dgv_MuliByteContent.AutoResizeColumns();
-            dgv_MuliByteContent.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
+            dgv_MultiByteContent.ColumnCount = 2;
+            dgv_MultiByteContent.RowHeadersVisible = false;
+            dgv_MultiByteContent.AutoResizeColumns();
+            dgv_MultiByteContent.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
 
             foreach (System.Windows.Forms.DataGridViewColumn column in dgv_MemoryContent.DataGridView.Columns)
                 column.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
 
-            foreach (System.Windows.Forms.DataGridViewColumn column in dgv_MuliByteContent.Columns)
+            foreach (System.Windows.Forms.DataGridViewColumn column in dgv_MultiByteContent.Columns)
                 column.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
 
             dgv_MemoryContent.DataGridView.Columns[0].HeaderText = "Address";
@@ -124,15 +124,15 @@ namespace SFP_GUI
             dgv_MemoryContent.DataGridView.Columns[3].HeaderText = "Data (Ascii)";
             dgv_MemoryContent.DataGridView.Columns[4].HeaderText = "MSA Description";
 
-            dgv_MuliByteContent.Columns[0].HeaderText = "Address";
-            dgv_MuliByteContent.Columns[1].HeaderText = "Value (Hex)";
+            dgv_MultiByteContent.Columns[0].HeaderText = "Address";
+            dgv_MultiByteContent.Columns[1].HeaderText = "Value (Hex)";
 
             dgv_MemoryContent.DataGridView.Columns[0].ReadOnly = true;
             dgv_MemoryContent.DataGridView.Columns[2].ReadOnly = true;
             dgv_MemoryContent.DataGridView.Columns[3].ReadOnly = true;
             dgv_MemoryContent.DataGridView.Columns[4].ReadOnly = true;
 
-            dgv_MuliByteContent.Columns[0].ReadOnly = true;
+            dgv_MultiByteContent.Columns[0].ReadOnly = true;
 
             for (int i = 1; i < 3; i++)
             {
@@ -162,7 +162,7 @@ namespace SFP_GUI
 
 
 
-            dgv_MuliByteContent.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(DataGridViewMultiB_CellValueChanged);
+            dgv_MultiByteContent.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(DataGridViewMultiB_CellValueChanged);
             dgv_MemoryContent.DataGridView.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(DataGridView_CellValueChanged);
 
             initialized = true;
@@ -194,7 +194,7 @@ namespace SFP_GUI
                 {
                     if (e.RowIndex < 512)
                     {
-                        string val = dgv_MuliByteContent[1, e.RowIndex].Value.ToString();
+                        string val = dgv_MultiByteContent[1, e.RowIndex].Value.ToString();
                         if (val.Length > 2)
                             val = val.Remove(2, val.Length - 2);
                         byte vv = 0;
@@ -204,7 +204,7 @@ namespace SFP_GUI
                             val = "00";
                         }
 
-                        dgv_MuliByteContent[1, e.RowIndex].Value = val;
+                        dgv_MultiByteContent[1, e.RowIndex].Value = val;
 
                     }
                 }
@@ -448,7 +448,7 @@ namespace SFP_GUI
         }
 
         /// <summary>
-        /// Same reuse pattern as SetTextBoxt: FlagParameters is a single shared array. It relies on
+        /// Same reuse pattern as SetTextBox: FlagParameters is a single shared array. It relies on
         /// the synchronous Invoke, so the ellipse and the status are consumed before the next flag
         /// overwrites them.
         /// </summary>
@@ -589,21 +589,21 @@ namespace SFP_GUI
 
 
 
-                SetTextBoxt(txt_temp, string.Format("{0:0.##}", msaManager.TemperatureMeasurement()));
+                SetTextBox(txt_temp, string.Format("{0:0.##}", msaManager.TemperatureMeasurement()));
                 // TX bias raw counts are multiplied by 2, so a raw value of 1500 is shown as 3000,
                 // in the units of the label (uA).
-                SetTextBoxt(txt_txbias, ((double)msaManager.ReadXBuffer(100, 2) * 2).ToString());
+                SetTextBox(txt_txbias, ((double)msaManager.ReadXBuffer(100, 2) * 2).ToString());
                 // TX power raw counts are divided by 10000, so a raw value of 5000 is shown as 0.5
                 // (mW per the label).
-                SetTextBoxt(txt_txpwr, ((double)msaManager.ReadXBuffer(102, 2) / 10000).ToString());
-                SetTextBoxt(txt_vcc, (msaManager.SuplyVoltageMeasurements()).ToString());
-                SetTextBoxt(txt_rxpwr, ((double)msaManager.ReadXBuffer(104, 2) / 10000).ToString());
-                SetTextBoxt(txt_olt, (msaManager.OLTMeasurement()).ToString());
+                SetTextBox(txt_txpwr, ((double)msaManager.ReadXBuffer(102, 2) / 10000).ToString());
+                SetTextBox(txt_vcc, (msaManager.SupplyVoltageMeasurements()).ToString());
+                SetTextBox(txt_rxpwr, ((double)msaManager.ReadXBuffer(104, 2) / 10000).ToString());
+                SetTextBox(txt_olt, (msaManager.OLTMeasurement()).ToString());
                 // The TEC reading is scaled by 0.1, so a reading of 250 is shown as 25.
-                SetTextBoxt(txt_tec, (msaManager.TECcurMeasurement() * 0.1).ToString());
-                SetTextBoxt(txt_hostcurrent, msaManager.GetCurrent_sens().ToString());
-                SetTextBoxt(txt_vccHost, msaManager.Get_VCC().ToString());
-                SetTextBoxt(txt_tempSense, msaManager.Get_temperature().ToString());
+                SetTextBox(txt_tec, (msaManager.TECcurMeasurement() * 0.1).ToString());
+                SetTextBox(txt_hostcurrent, msaManager.GetCurrent_sens().ToString());
+                SetTextBox(txt_vccHost, msaManager.Get_VCC().ToString());
+                SetTextBox(txt_tempSense, msaManager.Get_temperature().ToString());
                 // Paces the monitor at about one pass per second. Because this sleep runs inside
                 // the pass, a pause request can wait up to a second before WaitExecution is
                 // reached.
@@ -621,7 +621,7 @@ namespace SFP_GUI
         /// every call, so this only works because Dispatcher.Invoke is synchronous and has finished
         /// reading the array before the next call overwrites it.
         /// </summary>
-        private void SetTextBoxt(TextBox tx, string text)
+        private void SetTextBox(TextBox tx, string text)
         {
             // While a pause is requested and the monitor has not yet reached WaitExecution, text
             // updates are dropped. The UI thread is spinning in PauseMonitor at that point, and a
@@ -633,7 +633,7 @@ namespace SFP_GUI
             parameters[1] = text;
             if (autolog)
             {
-                sw.WriteLine("SetTextBoxt(" + tx + "," + text + ")");
+                sw.WriteLine("SetTextBox(" + tx + "," + text + ")");
                 sw.Flush();
             }
             Dispatcher.Invoke(DispatcherPriority.Normal, UpdateTextBox, parameters);
@@ -641,13 +641,13 @@ namespace SFP_GUI
 
         }
 
-        private void SetTextBoxt(Object[] objects)
+        private void SetTextBox(Object[] objects)
         {
             TextBox tb_Box = (TextBox)objects[0];
             tb_Box.Text = (string)objects[1];
             if (autolog)
             {
-                sw.WriteLine("SetTextBoxt(" + tb_Box + "," + tb_Box.Text + ")");
+                sw.WriteLine("SetTextBox(" + tb_Box + "," + tb_Box.Text + ")");
                 sw.Flush();
             }
         }
@@ -1249,9 +1249,9 @@ namespace SFP_GUI
                     numOfReading = Convert.ToInt32(tb_EndAddressDec.Text) - Convert.ToInt32(tb_StartingAddressDec.Text) + 1;
                     if (numOfReading > 0 && numOfReading < 257)
                     {
-                        dgv_MuliByteContent.Rows.Clear();
-                        dgv_MuliByteContent.Rows.Add(numOfReading);
-                        dgv_MuliByteContent.RowCount = numOfReading;
+                        dgv_MultiByteContent.Rows.Clear();
+                        dgv_MultiByteContent.Rows.Add(numOfReading);
+                        dgv_MultiByteContent.RowCount = numOfReading;
                         startingAdd = Convert.ToByte(Convert.ToUInt32(tb_StartingAddressDec.Text));
 
                         for (i = 0; i < numOfReading; i++)
@@ -1261,8 +1261,8 @@ namespace SFP_GUI
                             endAdd = ((startingAdd + i) % 256);
                             msaManager.I2CWrite_WithManySlaves(0xA2, 127, MemPage);
                             val = msaManager.I2CRead_WithManySlaves(slaveAdd, Convert.ToByte(endAdd));
-                            dgv_MuliByteContent[0, i].Value = endAdd.ToString();
-                            dgv_MuliByteContent[1, i].Value = val[0].ToString("X2");
+                            dgv_MultiByteContent[0, i].Value = endAdd.ToString();
+                            dgv_MultiByteContent[1, i].Value = val[0].ToString("X2");
                         }
                     }
                     else
@@ -1642,14 +1642,14 @@ namespace SFP_GUI
                     numOfReading = Convert.ToInt32(tbEndAdd) - Convert.ToInt32(tbStrAdd) + 1;
                     if (numOfReading > 0 && numOfReading < 257)
                     {
-                        dgv_MuliByteContent.RowCount = numOfReading;
+                        dgv_MultiByteContent.RowCount = numOfReading;
                         startingAdd = Convert.ToByte(Convert.ToUInt32(tb_StartingAddressDec.Text));
 
                         for (int i = 0; i < numOfReading; i++)
                         {
                             endAdd = ((startingAdd + i) % 256);
                             msaManager.I2CWrite_WithManySlaves(0xA2, 127, MemPage);
-                            msaManager.I2CWrite_WithManySlaves(slaveAdd, Convert.ToByte(endAdd), byte.Parse(dgv_MuliByteContent[1, i].Value.ToString(), System.Globalization.NumberStyles.HexNumber));
+                            msaManager.I2CWrite_WithManySlaves(slaveAdd, Convert.ToByte(endAdd), byte.Parse(dgv_MultiByteContent[1, i].Value.ToString(), System.Globalization.NumberStyles.HexNumber));
                         }
                     }
                     else
@@ -1869,7 +1869,7 @@ namespace SFP_GUI
                 if (msaManager.IsBitSet(address[4], BITS.BIT7))
                     str += "ESCON MMF, 1310nm LED ; ";
 
-                txt_ecson.Text = str;
+                txt_escon.Text = str;
                 str = "";
 
                 if (msaManager.IsBitSet(address[4], BITS.BIT0))
@@ -2293,13 +2293,13 @@ namespace SFP_GUI
         /// <summary>
         /// The DVT tab is shown only after the password window reports success.
         /// </summary>
-        private void label134_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void lbl_sfpHost_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             PasswordWindow pw = new PasswordWindow();
             pw.ShowDialog();
 
             pw.passwordBox.Focus();
-            if (pw.PasswordVerifired)
+            if (pw.PasswordVerified)
             {
                 dvt_Tab.Visibility = System.Windows.Visibility.Visible;
             }
@@ -2309,36 +2309,36 @@ namespace SFP_GUI
         /// DVT port read. The combo index (0 to 3) is used directly as the port number for ports A
         /// to D.
         /// </summary>
-        private void button9_Click(object sender, RoutedEventArgs e)
+        private void btn_test_PortRead_Click(object sender, RoutedEventArgs e)
         {
             PauseMonitor();
             int portNum = cbo_test_PortAddress.SelectedIndex;
             byte portVal = 0x00;
             msaManager.GetPort((byte)portNum, ref portVal);
-            txt_test_PortVCalue.Text = portVal.ToString("X2");
+            txt_test_PortValue.Text = portVal.ToString("X2");
             ResumeMonitor();
         }
 
-        private void button10_Click(object sender, RoutedEventArgs e)
+        private void btn_test_PortWrite_Click(object sender, RoutedEventArgs e)
         {
             PauseMonitor();
             int portNum = cbo_test_PortAddress.SelectedIndex;
-            byte portVal = Byte.Parse(txt_test_PortVCalue.Text, System.Globalization.NumberStyles.HexNumber);
+            byte portVal = Byte.Parse(txt_test_PortValue.Text, System.Globalization.NumberStyles.HexNumber);
             msaManager.SetPort((byte)portNum, portVal);
             ResumeMonitor();
         }
 
-        private void image3_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void img_logo_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             System.Diagnostics.Process.Start("http://www.vendor.example");
         }
 
-        private void image3_MouseEnter(object sender, MouseEventArgs e)
+        private void img_logo_MouseEnter(object sender, MouseEventArgs e)
         {
             this.Cursor = Cursors.Hand;
         }
 
-        private void image3_MouseLeave(object sender, MouseEventArgs e)
+        private void img_logo_MouseLeave(object sender, MouseEventArgs e)
         {
             this.Cursor = Cursors.Arrow;
         }

@@ -8,7 +8,7 @@ namespace SFP_GUI
     /// </summary>
     public partial class PasswordWindow : Window
     {
-        public bool PasswordVerifired;
+        public bool PasswordVerified;
         public PasswordWindow()
         {
             InitializeComponent();
@@ -17,15 +17,15 @@ namespace SFP_GUI
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             // The password is compared as plain text against a literal embedded in the code.
-            // PasswordVerifired stays false if the window is closed without a match.
+            // PasswordVerified stays false if the window is closed without a match.
             if (passwordBox.Password == "PASSWORD_PLACEHOLDER")
             {
-                PasswordVerifired = true;
+                PasswordVerified = true;
                 this.Close();
             }
             else
             {
-                PasswordVerifired = false;
+                PasswordVerified = false;
                 MessageBox.Show("Wrong password. Try again.", "SFP", MessageBoxButton.OK, MessageBoxImage.Error);
                 // A wrong entry clears the box and refocuses it so the user can retype at once.
                 passwordBox.Password = "";

@@ -91,7 +91,7 @@ namespace SFP_GUI.Tests
             msa.ReadAddresses(112, 0, ref readBuff);
             Assert.Equal(flags, readBuff[0..6]);
             Assert.Equal(-24.5f, msa.TemperatureMeasurement());
-            Assert.Equal(3.3f, msa.SuplyVoltageMeasurements());
+            Assert.Equal(3.3f, msa.SupplyVoltageMeasurements());
             Assert.Equal(1500, msa.ReadXBuffer(100, 2));
             Assert.Equal(25.5f, msa.OLTMeasurement());
             Assert.Equal(-200f, msa.TECcurMeasurement());

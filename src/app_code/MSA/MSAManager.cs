@@ -148,7 +148,7 @@ namespace SFP_GUI.app_code.MSA
             ReadBuff = new byte[32];
             // ReadBuff is replaced with a fresh 32-byte array before the read, so any array the
             // caller passed in is dropped.
-            return ReadBuffer(cn.I2CReadd(this.MSAUsbInstance, address, ref ReadBuff), index);
+            return ReadBuffer(cn.I2CRead(this.MSAUsbInstance, address, ref ReadBuff), index);
         }
 
         public byte[] I2CRead(int registerAdress)
@@ -377,14 +377,14 @@ namespace SFP_GUI.app_code.MSA
         /// <summary>
         /// Unsigned value in steps of 0.0001, e.g. 33000 gives 3.3.
         /// </summary>
-        public float SuplyVoltageMeasurements()
+        public float SupplyVoltageMeasurements()
         {
             tempInt = ReadXBuffer(0x62, 2);
             return ((float)(tempInt) / 10000);
         }
         public bool I2CWrite_WithManySlaves(byte slave, byte DecAddr, byte Data)
         {
-            return cn.I2CWrite_WithManyslaves(this.MSAUsbInstance, slave, DecAddr, Data);
+            return cn.I2CWrite_WithManySlaves(this.MSAUsbInstance, slave, DecAddr, Data);
         }
         /// <summary>
         /// Read-modify-write of one register bit; only bit masks up to BIT7 take effect.

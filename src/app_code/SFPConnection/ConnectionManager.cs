@@ -328,7 +328,7 @@ namespace SFP_GUI.app_code.SFPConnection
         public bool I2CWrite(ushort instance, int registerAdress, int registerValue)
         {
             // This uses the slave address held in SlaveAddress, 0xA2 by default; the
-            // WithManyslaves overloads take the address per call.
+            // WithManySlaves methods take the address per call.
             if (wrapper.I2C_write(instance, slaveAddress, (byte)registerAdress, (byte)registerValue) == MPResult.MPUSB_SUCCESS && IsConnected(instance))
             {
                 return true;
@@ -342,7 +342,7 @@ namespace SFP_GUI.app_code.SFPConnection
         /// <param name="registerAdress">1-byte register address</param>
         /// <param name="registerValue">1-byte register address</param>
         /// <returns>Returns true/false depending on whether the command was successful or not.</returns>
-        public bool I2CWrite_WithManyslaves(ushort instance,byte slave, byte DecAddr, byte Data)
+        public bool I2CWrite_WithManySlaves(ushort instance,byte slave, byte DecAddr, byte Data)
         {
             if (wrapper.I2C_write(instance, slave, (byte)DecAddr, (byte)Data) == MPResult.MPUSB_SUCCESS && IsConnected(instance))
             {
@@ -371,7 +371,7 @@ namespace SFP_GUI.app_code.SFPConnection
         /// <param name="instance">USBPort instance</param>
         /// <param name="registerAdress">1-byte register address</param>
         /// <returns>Byte array containing response to read request</returns>
-        public byte[] I2CReadd(ushort instance, int registerAdress, ref byte[] ReadBfr)
+        public byte[] I2CRead(ushort instance, int registerAdress, ref byte[] ReadBfr)
         {
             ReadBfr = new byte[32];
             if (wrapper.I2C_Read(instance, slaveAddress, (byte)registerAdress, ref ReadBfr) == MPResult.MPUSB_SUCCESS

@@ -30,12 +30,12 @@ namespace SFP_GUI.app_code.SFPWrapper
     /// </summary>
     public class SFPWrapper
     {
-        public bool[] isConnected;        //devicesChange stores the count of SFPHosts currently connected to the PC.
+        public bool[] isConnected;
         /// <summary>
-        /// devicesChange holds the device count from the last query; isConnected is resized only
+        /// deviceCount is the count from the last query; isConnected is resized only
         /// when the count differs.
         /// </summary>
-        private uint devicesChange; 
+        private uint deviceCount; 
         #region DLL Import Attributes
         //This function is called to open USB port to access the SFP Host for all communications.
         [DllImport("DLL/ML4024 Host.dll", EntryPoint = "OpenUSBPort")]
@@ -155,13 +155,13 @@ namespace SFP_GUI.app_code.SFPWrapper
             try
             {
                 uint ret = apiGetDeviceCount();
-                if (ret != devicesChange)
+                if (ret != deviceCount)
                 {
                     // When the device count grows, isConnected grows with it. Open ports stay
                     // recorded as connected, and the array never shrinks, so an instance that was
                     // open can still be checked and closed.
                     Array.Resize(ref isConnected, (int)Math.Max(ret, (uint)isConnected.Length));
-                    devicesChange = ret;
+                    deviceCount = ret;
                 }
                 return ret;
             }
@@ -184,19 +184,19 @@ namespace SFP_GUI.app_code.SFPWrapper
             MPResult res = MPResult.MPUSB_FAIL;
             try
             {
-                byte[] inBff = new byte[20];
+                byte[] inBuff = new byte[20];
                 // A null PingInfo throws here, and the ping is then reported as failed.
-                res = apiPing(ClassInstance, inBff);
+                res = apiPing(ClassInstance, inBuff);
                 if (res == MPResult.MPUSB_SUCCESS)
                 {
-                    PingInfo.FWDeviceID = inBff[0];
-                    PingInfo.FWRev = inBff[1];
+                    PingInfo.FWDeviceID = inBuff[0];
+                    PingInfo.FWRev = inBuff[1];
                     // Bytes 2 through 19 are 18 characters, each byte mapped directly to a char.
                     // They replace whatever DateAndTime held, so each ping leaves just its date.
                     PingInfo.DateAndTime = "";
                     for (int i = 2; i <= 19; i++)
                     {
-                        PingInfo.DateAndTime += ((char)inBff[i]).ToString();
+                        PingInfo.DateAndTime += ((char)inBuff[i]).ToString();
                     }
                 }
             }
