@@ -34,7 +34,6 @@ namespace SFP_GUI
         private bool initialized;
         public byte MemPage;
         private object[] FlagParameters;
-        private bool softwarePause;
         private MSAManager msaManager;
         private bool[] enableMonitor;
         private RadialGradientBrush Ellipse_On;
@@ -550,7 +549,7 @@ namespace SFP_GUI
                 // (A2h bytes 112 and 113). The warning flags labelled at 116 and 117 are taken
                 // from ReadBuff[4] and ReadBuff[5] below, which are offsets 4 and 5 from the start
                 // address.
-                msaManager.ReadAddresses((byte)112, 0, ref ReadBuff);
+                msaManager.ReadAddresses(112, 0, ref ReadBuff);
 
 
                 // Each bit of byte 112 maps to one high or low alarm LED, from bit 7 (temperature
@@ -910,8 +909,7 @@ namespace SFP_GUI
                 PauseMonitor();
 
                 byte portValue = 0x00;
-                CheckBox chk = new CheckBox();
-                chk = (CheckBox)sender;
+                CheckBox chk = (CheckBox)sender;
 
 
 
@@ -962,8 +960,7 @@ namespace SFP_GUI
                 PauseMonitor();
 
                 byte portValue = 0x00;
-                CheckBox chk = new CheckBox();
-                chk = (CheckBox)sender;
+                CheckBox chk = (CheckBox)sender;
 
 
 
@@ -1704,7 +1701,7 @@ namespace SFP_GUI
         private void b_showPinsState_Click(object sender, RoutedEventArgs e)
         {
             PauseMonitor();
-            msaManager.ReadAddresses((byte)110, 0, ref ReadBuff);
+            msaManager.ReadAddresses(110, 0, ref ReadBuff);
             FlagAsserted(ref elps_txdisState, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT7)));
             FlagAsserted(ref elps_rs1State, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT5)));
             FlagAsserted(ref elps_rs0State, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT4)));
@@ -1729,7 +1726,7 @@ namespace SFP_GUI
 
             msaManager.controlsChecks(110, BITS.BIT6, chk_softtxdis.IsChecked.Value);
             msaManager.controlsChecks(110, BITS.BIT3, chk_softRS0select.IsChecked.Value);
-            msaManager.ReadAddresses((byte)110, 0, ref ReadBuff);
+            msaManager.ReadAddresses(110, 0, ref ReadBuff);
             FlagAsserted(ref elps_txdisState, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT7)));
             FlagAsserted(ref elps_rs1State, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT5)));
             FlagAsserted(ref elps_rs0State, (msaManager.IsBitSet(ReadBuff[0], BITS.BIT4)));

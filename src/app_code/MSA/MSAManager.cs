@@ -18,11 +18,9 @@ namespace SFP_GUI.app_code.MSA
         public ConnectionManager cn;
         public ErrorProvider MSAErr;
         private StreamWriter sw;
-        private string tempReadString;
         private int tempPort;
         public bool autolog;
         private int tempInt;
-        private UInt16 tempRegister;
         public bool isTX_Dis = true;
         private byte[] tempReadBuff1 = new byte[32];
         public UInt16 MSAUsbInstance;
@@ -166,8 +164,7 @@ namespace SFP_GUI.app_code.MSA
         /// </summary>
         public Int32 ReadBuffer(byte[] tempReadBuff, int index )
         {
-            tempReadString = tempReadBuff[index].ToString("X2");
-            return StringIntoValue(tempReadString);
+            return StringIntoValue(tempReadBuff[index].ToString("X2"));
         }
 
         public Int32 StringIntoValue(string textvalue)
@@ -218,9 +215,7 @@ namespace SFP_GUI.app_code.MSA
         }
         public string hex2binary(string hexvalue)
         {
-            tempReadString = "";
-            tempReadString = Convert.ToString(Convert.ToInt32(hexvalue, 16), 2);
-            return tempReadString;
+            return Convert.ToString(Convert.ToInt32(hexvalue, 16), 2);
         }
 
         /// <summary>
@@ -351,17 +346,17 @@ namespace SFP_GUI.app_code.MSA
         public float TemperatureMeasurement()
         {
             tempInt = ReadXBuffer(0x60, 2);
-            return (float)((float)Calculate2sComplement16((UInt16)tempInt) / 256);
+            return (float)Calculate2sComplement16((UInt16)tempInt) / 256;
         }
         public float OLTMeasurement()
         {
             tempInt = ReadXBuffer(0x6A, 2);
-            return (float)((float)Calculate2sComplement16((UInt16)tempInt) / 256);
+            return (float)Calculate2sComplement16((UInt16)tempInt) / 256;
         }
         public float TECcurMeasurement()
         {
             tempInt = ReadXBuffer(0x6C, 2);
-            return (float)(Calculate2sComplement16((UInt16)tempInt));
+            return Calculate2sComplement16((UInt16)tempInt);
         }
         /// <summary>
         /// The length argument is ignored; byte 0 is the high byte and byte 1 the low byte, e.g.
@@ -369,10 +364,8 @@ namespace SFP_GUI.app_code.MSA
         /// </summary>
         public UInt16 ReadXBuffer(int address, int length )
         {
-            byte j = 0;
             tempReadBuff1 = cn.I2CRead(this.MSAUsbInstance, address);
-            j = tempReadBuff1[1];
-            return (UInt16)(((UInt16)tempReadBuff1[0] << 8) | (UInt16)(j));
+            return (UInt16)((tempReadBuff1[0] << 8) | tempReadBuff1[1]);
         }
         /// <summary>
         /// Unsigned value in steps of 0.0001, e.g. 33000 gives 3.3.

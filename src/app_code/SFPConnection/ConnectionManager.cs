@@ -344,7 +344,7 @@ namespace SFP_GUI.app_code.SFPConnection
         /// <returns>Returns true/false depending on whether the command was successful or not.</returns>
         public bool I2CWrite_WithManySlaves(ushort instance,byte slave, byte DecAddr, byte Data)
         {
-            if (wrapper.I2C_write(instance, slave, (byte)DecAddr, (byte)Data) == MPResult.MPUSB_SUCCESS && IsConnected(instance))
+            if (wrapper.I2C_write(instance, slave, DecAddr, Data) == MPResult.MPUSB_SUCCESS && IsConnected(instance))
             {
                 return true;
             }

@@ -268,10 +268,10 @@ namespace SFP_GUI.app_code.SFPWrapper
             if (!isConnected[ClassInstance]) return MPResult.MPUSB_FAIL;
             byte[] buff = new byte[2] 
                 {
-                    (byte)Register,
-                    (byte)Val
+                    Register,
+                    Val
                 };
-            MPResult result = apiI2C_Write(ClassInstance, SlaveAddress, buff, (byte)buff.Length, (Byte)1, (byte)1);
+            MPResult result = apiI2C_Write(ClassInstance, SlaveAddress, buff, (byte)buff.Length, 1, 1);
             // The 5 ms pause after each write and each read holds the caller's thread, so every
             // register access costs at least 5 ms on the UI thread if it is called from there.
             Thread.Sleep(5);
@@ -295,12 +295,12 @@ namespace SFP_GUI.app_code.SFPWrapper
             // A register read is a one-byte write of the register index with start set and stop
             // cleared, so the following read continues the same I2C transaction. A failed write
             // is returned as it is, without the read.
-            MPResult written = apiI2C_Write(ClassInstance, SlaveAddress, buff, 1, (Byte)1, (byte)0);
+            MPResult written = apiI2C_Write(ClassInstance, SlaveAddress, buff, 1, 1, 0);
             if (written != MPResult.MPUSB_SUCCESS)
                 return written;
             // The read length comes from the caller's buffer, so a 32-byte ReadBuff yields 32
             // bytes. A buffer longer than 255 bytes would wrap in the byte cast.
-            MPResult result = apiI2C_Read(ClassInstance, SlaveAddress, (byte)ReadBuff.Length, ReadBuff, (Byte)1, (Byte)1);
+            MPResult result = apiI2C_Read(ClassInstance, SlaveAddress, (byte)ReadBuff.Length, ReadBuff, 1, 1);
             Thread.Sleep(5);
             return result;
         }
