@@ -15,7 +15,6 @@ namespace SFP_GUI.app_code.MSA
         public SafeDictionary<byte, string> _94_Compliance = new SafeDictionary<byte, string>();
         public SafeDictionary<byte, string> _11_Encoding = new SafeDictionary<byte, string>();
 
-        #region _0_Identifier (Type of serial transceiver)
         public cls_ID()
         {
             #region _0_Identifier (Type of serial transceiver)
@@ -258,7 +257,6 @@ namespace SFP_GUI.app_code.MSA
                 return "+/- " + val.ToString() + " %";
             }
         }
-        #endregion
 
     }
     /// <summary>
